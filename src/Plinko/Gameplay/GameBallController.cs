@@ -1,6 +1,5 @@
-using org.RvnTools.Core;
-using org.RvnTools.Extensions;
-using org.RvnTools.Tools;
+using org.ElvoMex.Core;
+using org.ElvoMex.Tools;
 using SolreTec.Common.Internal.Middleware;
 using SolreTec.ObjectPool;
 using SolreTec.Plinko.Views.Balls;

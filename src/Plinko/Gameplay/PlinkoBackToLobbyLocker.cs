@@ -1,5 +1,5 @@
-using org.RvnTools.Core;
-using org.RvnTools.Tools;
+using org.ElvoMex.Core;
+using org.ElvoMex.Tools;
 using SolreTec.Plinko.Views.Balls;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,5 @@
-using org.RvnTools.Core.Model;
-using org.RvnTools.Tools;
+using org.ElvoMex.Core.Model;
+using org.ElvoMex.Tools;
 using SolreTec.Common.Internal.Client;
 using SolreTec.Common.Internal.Middleware;
 using ZalmeNo.Internal.Proto.Stellar;

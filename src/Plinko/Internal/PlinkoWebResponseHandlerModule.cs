@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using org.RvnTools.Core;
-using org.RvnTools.Core.Model;
-using org.RvnTools.Tools;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.Model;
+using org.ElvoMex.Tools;
 using SolreTec.Common.GameComponents;
 using SolreTec.Common.GameComponents.GameEvent;
 using SolreTec.Common.Internal.Client;

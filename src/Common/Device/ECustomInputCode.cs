@@ -1,0 +1,11 @@
+namespace SolreTec.Common.Device
+{
+	public enum ECustomInputCode
+	{
+		FirstButton,
+		SecondButton,
+		DoubleButton,
+		ScrollMoveDown,
+		ScrollMoveUp,
+	}
+}

@@ -1,0 +1,10 @@
+namespace SolreTec.Common.GameComponents
+{
+	public enum EGameEventType
+	{
+		None,
+		Jackpot,
+		GlobalJackpot,
+		FinalBonus,
+	}
+}
