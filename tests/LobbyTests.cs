@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using org.ElvoMex.Core;
@@ -35,13 +33,7 @@ namespace Tests
 
 		public LobbyTests()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			_url = $"http://127.0.0.1:{port}/";
-			_server = new GameServer.GameServer(port);
-			_server.Start();
+			_server = TestHost.StartServer(out _url);
 		}
 
 		public void Dispose()

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using org.ElvoMex.Core;
@@ -52,12 +50,8 @@ namespace Tests
 
 		private DynamicModel Scene()
 		{
-			var p = new TcpListener(IPAddress.Loopback, 0);
-			p.Start();
-			var port = ((IPEndPoint)p.LocalEndpoint).Port;
-			p.Stop();
-			(_server = new GameServer.GameServer(port)).Start();
-			Application.absoluteURL = $"http://127.0.0.1:{port}/?token=t";
+			_server = TestHost.StartServer(out var url);
+			Application.absoluteURL = url + "?token=t";
 			TestHost.NewScene("Plinko");
 			SolreTec.Lobby.LobbyStart.LoadServices();
 			GlobalModelFields.Internal.CurrentInternalData = new GameInternalData { Key = "plinko", Module = "plinko", GameType = EGameType.Plinko };

@@ -1,8 +1,6 @@
 // Issue 4: web parameters, HTTP requests with the generator socket, and the event socket against the game server stand-in.
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using SolreTec.Internal.Proto.GalleNo;
 using SolreTec.WebInternal;
@@ -21,13 +19,8 @@ namespace Tests
 
 		public WebTransportTests()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			_url = $"http://127.0.0.1:{port}/";
-			_server = new GameServer.GameServer(port);
-			_server.Start();
+			TestHost.NewScene();
+			_server = TestHost.StartServer(out _url);
 			Array.ForEach(_vars, v => Environment.SetEnvironmentVariable(v, null));
 		}
 

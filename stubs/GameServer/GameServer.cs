@@ -42,7 +42,14 @@ namespace GameServer
 
 		public void Stop()
 		{
-			_listener.Close();
+			// The listener may throw while closing a connection that is closing already.
+			try
+			{
+				_listener.Close();
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 			lock (_sockets)
 				_sockets.ForEach(s => s.Socket.Abort());
 		}
