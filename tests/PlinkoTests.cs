@@ -57,7 +57,7 @@ namespace Tests
 			GlobalModelFields.Internal.CurrentInternalData = new GameInternalData { Key = "plinko", Module = "plinko", GameType = EGameType.Plinko };
 			GlobalModelFields.DeviceInputAvailable = false;
 			Program.BuildScene("Plinko");
-			Assert.True(Until(() => GlobalModelFields.DeviceInputAvailable && _server.SocketCount("events") > 0));
+			Assert.True(Until(() => GlobalModelFields.DeviceInputAvailable && _server.SocketCount("events/t") > 0));
 			return Settings.Model;
 		}
 

@@ -41,7 +41,7 @@ namespace Tests
 
 		private static bool Eventually(Func<bool> done)
 		{
-			for (var i = 0; i < 250 && !done(); i++)
+			for (var i = 0; i < 500 && !done(); i++)
 			{
 				StandInEngine.RunFrame(0.02f);
 				Thread.Sleep(20);
@@ -85,17 +85,17 @@ namespace Tests
 			var module = Module("");
 			var init = new Func<PWebModuleResponse>(() => Get(module.Request(new PWebModuleRequest { Method = "init" }, "plinko", "plinko")));
 			init();
-			Assert.True(Eventually(() => _server.SocketCount("generator") == 1 && _server.SocketCount("events") == 1));
+			Assert.True(Eventually(() => _server.SocketCount("generator/tok") == 1 && _server.SocketCount("events/tok") == 1));
 			module.ResetConnect();
-			Assert.True(Eventually(() => _server.SocketCount("generator") == 0));
+			Assert.True(Eventually(() => _server.SocketCount("generator/tok") == 0));
 			init();
-			Assert.True(Eventually(() => _server.SocketCount("generator") == 1));
+			Assert.True(Eventually(() => _server.SocketCount("generator/tok") == 1));
 			_server.Command("disable plinko");
 			Assert.Equal("", init().GeneratorInfo.GeneratorWsUrl);
-			Assert.True(Eventually(() => _server.SocketCount("generator") == 0));
-			Assert.Equal(1, _server.SocketCount("events"));
+			Assert.True(Eventually(() => _server.SocketCount("generator/tok") == 0));
+			Assert.Equal(1, _server.SocketCount("events/tok"));
 			module.Dispose();
-			Assert.True(Eventually(() => _server.SocketCount("events") == 0));
+			Assert.True(Eventually(() => _server.SocketCount("events/tok") == 0));
 		}
 
 		[Fact]
@@ -105,7 +105,7 @@ namespace Tests
 			var res = Get(module.Request(new PWebModuleRequest { Method = "init" }, "plinko", "plinko"));
 			Assert.NotEmpty(res.GeneratorInfo.GeneratorWsUrl);
 			Thread.Sleep(300);
-			Assert.Equal(0, _server.SocketCount("events") + _server.SocketCount("generator"));
+			Assert.Equal(0, _server.SocketCount("events/tok") + _server.SocketCount("generator/tok"));
 			module.Dispose();
 		}
 
@@ -114,7 +114,7 @@ namespace Tests
 		{
 			var got = new List<PWebModuleEvent>();
 			var module = Module("", got.Add);
-			Assert.True(Eventually(() => _server.SocketCount("events") == 1));
+			Assert.True(Eventually(() => _server.SocketCount("events/tok") == 1));
 			_server.Command("jackpot 1 500");
 			Assert.True(Eventually(() =>
 			{

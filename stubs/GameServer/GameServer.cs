@@ -28,6 +28,7 @@ namespace GameServer
 
 		public GameServer(int port) => _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
 
+		// Open sockets of a kind and token, e.g. "events/tok".
 		public int SocketCount(string kind)
 		{
 			lock (_sockets)
@@ -141,7 +142,7 @@ namespace GameServer
 		{
 			var data = message.ToByteArray();
 			lock (_sockets)
-				foreach (var s in _sockets.Where(s => s.Kind == "events"))
+				foreach (var s in _sockets.Where(s => s.Kind.StartsWith("events/")))
 					try
 					{
 						s.Socket.SendAsync(data, WebSocketMessageType.Binary, true, CancellationToken.None).Wait(1000);
@@ -173,7 +174,7 @@ namespace GameServer
 			{
 				if (context.Request.IsWebSocketRequest && path.Length == 4 && path[0] == "v1" && path[1] is "events" or "generator")
 				{
-					await Connect(context, path[1]);
+					await Connect(context, $"{path[1]}/{path[3]}");
 					return;
 				}
 				if (context.Request.HttpMethod != "POST" || path.Length < 3)
