@@ -70,7 +70,7 @@ namespace GameServer
 				case "reload":
 					_reloadState = arg ?? "";
 					if (arg != null)
-						Push(new PWebModuleEvent { ReloadState = arg });
+						Push(new PWebModuleEvent());
 					Console.WriteLine($"reload state '{_reloadState}'");
 					break;
 				case "jackpot" when w.Length == 3 && int.TryParse(w[1], out var place) && long.TryParse(w[2], out var amount):
@@ -138,8 +138,10 @@ namespace GameServer
 				return new PLobbyState { LobbyEnabled = true, Games = { _games.Where(g => !_disabled.Contains(g.Slug)) } };
 		}
 
+		// Every event carries the current reload state, as every reply does.
 		private void Push(PWebModuleEvent message)
 		{
+			message.ReloadState = _reloadState;
 			var data = message.ToByteArray();
 			lock (_sockets)
 				foreach (var s in _sockets.Where(s => s.Kind.StartsWith("events/")))
