@@ -16,7 +16,6 @@ namespace SolreTec.SingleGameCommon.Players
         [SerializeField]
         private PlayerBorders _borders;
         private FSM _fsm;
-        private bool _isBound;
 
         protected PlayerMain()
         {
@@ -31,9 +30,8 @@ namespace SolreTec.SingleGameCommon.Players
 
         public override void UpdateDeviceData(int index, APlayerDevice device = null)
         {
-            if (!_isBound || index != Index)
+            if (_fsm == null || index != Index)
             {
-                _isBound = true;
                 Index = index;
                 foreach (var binder in GetComponentsInChildren<AIndexedBinder>(true))
                     binder.SetIndex(index);
