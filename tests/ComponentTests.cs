@@ -36,7 +36,7 @@ namespace Tests
 		private static void State(int s) => Settings.Model.Set("State", new MwGameState { Status = (PEventGameState)s });
 
 		[Fact]
-		public void ControllerSetsHorizontalAndReportsRatioChange()
+		public void ControllerFollowsScreenRatio()
 		{
 			var r = Root();
 			Add<OrientationControllerStriped>(r);
@@ -50,12 +50,14 @@ namespace Tests
 			{
 				(Screen.width, Screen.height) = (1080, 1920);
 				TestHost.Frames(2);
-				Assert.Equal((false, 1), (Settings.Model.GetBool("IsVerticalOrientation", true), n));
+				Assert.Equal((true, 1), (Settings.Model.GetBool("IsVerticalOrientation"), n));
 			}
 			finally
 			{
 				(Screen.width, Screen.height) = (1920, 1080);
 			}
+			TestHost.Frames(2);
+			Assert.Equal((false, 2), (Settings.Model.GetBool("IsVerticalOrientation", true), n));
 		}
 
 		[Fact]

@@ -33,9 +33,7 @@ namespace SolreTec.Orientation
 		{
 			var ratio = GetCurrentAspectRatio();
 			
-			// The orientation is always set to horizontal whatever the ratio; the threshold field
-			// is not read.
-			_isVertical = false;
+			_isVertical = ratio < _horizontalThreshold;
 
 			if (force)
 				_log.Debug($"--HORIZONTAL--");
