@@ -83,6 +83,10 @@ namespace Tests
 			Plug(true, 1, 2, 3);
 			Assert.Equal(new[] { 1, 2 }, Slots(l).Select(s => s.Index));
 			Assert.Equal((2, 2, 2, "1,2"), N);
+			var n = 0;
+			M.EventManager.Bind("OnActivePlayerIndexesChanged", () => n++);
+			TestHost.Frames(60);
+			Assert.Equal(0, n);
 			G.Set("PlayersDevices", new List<APlayerDevice>());
 			TestHost.Frames(30);
 			Assert.Equal(2, Slots(l).Length);

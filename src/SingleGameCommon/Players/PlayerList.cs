@@ -119,10 +119,9 @@ namespace SolreTec.SingleGameCommon.Players
                 }
             }
 
-            // _activePlayersListChanged is never cleared here, so after the first change this
-            // refreshes on every pass.
             if (_activePlayersListChanged)
             {
+                _activePlayersListChanged = false;
                 Model.Refresh("ActivePlayerIndexes");
                 Model.Set("PlayersCountActive", _activePlayers.Count);
             }
