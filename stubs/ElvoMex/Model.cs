@@ -73,11 +73,32 @@ namespace org.ElvoMex.Core.Model
 			if (_values.TryGetValue(key, out var old) && Equals(old, value))
 				return;
 			_values[key] = value;
-			Log.Debug($"{key} = {value}");
 			Refresh(key);
 		}
 
-		public void Refresh(string key) => EventManager.Invoke(Constants.OnChanged(key), Get<object>(key));
+		public void Refresh(string key)
+		{
+			Log.Debug($"{key} = {Describe(Get<object>(key))}");
+			EventManager.Invoke(Constants.OnChanged(key), Get<object>(key));
+		}
+
+		// A list's items are written out: engine objects by name, plain data as its public fields and properties.
+		private static string Describe(object value) => value is System.Collections.IEnumerable items and not string
+			? $"[{string.Join(", ", items.Cast<object>().Select(DescribeItem))}]"
+			: $"{value}";
+
+		private static string DescribeItem(object item) => item switch
+		{
+			UnityEngine.Object o => o.name,
+			null or System.Collections.IEnumerable => Describe(item),
+			_ when item.GetType().GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(object) => item.ToString(),
+			_ => $"{{ {string.Join(", ", item.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Select(m => m switch
+			{
+				FieldInfo f => $"{f.Name} = {f.GetValue(item)}",
+				PropertyInfo p when p.CanRead && p.GetIndexParameters().Length == 0 => $"{p.Name} = {p.GetValue(item)}",
+				_ => null,
+			}).Where(m => m != null))} }}",
+		};
 	}
 }
 
