@@ -42,7 +42,7 @@ namespace org.ElvoMex.Tools.Texts
 {
 	public abstract class AHaveFormatField : Binder
 	{
-		[UnityEngine.SerializeField] protected string _format;
+		[UnityEngine.SerializeField] protected string _format = "";
 
 		public string Format => _format;
 	}
