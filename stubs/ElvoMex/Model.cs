@@ -78,8 +78,9 @@ namespace org.ElvoMex.Core.Model
 
 		public void Refresh(string key)
 		{
-			Log.Debug($"{key} = {Describe(Get<object>(key))}");
-			EventManager.Invoke(Constants.OnChanged(key), Get<object>(key));
+			var value = Get<object>(key);
+			Log.Debug($"{key} = {Describe(value)}");
+			EventManager.Invoke(Constants.OnChanged(key), value);
 		}
 
 		// A list's items are written out: engine objects by name, plain data as its public fields and properties.
