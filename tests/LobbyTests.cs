@@ -4,6 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Repository.Hierarchy;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.FiniteStateMachine;
 using org.ElvoMex.Core.Model;
@@ -121,7 +125,15 @@ namespace Tests
 			var start = Root().GetComponentsInChildren<LobbyStart>()[0];
 			TestHost.Frames(40, 0.1f);
 			Assert.Equal(("Lobby", true), (Scene, GlobalModelFields.Windows.LoadingWindow));
-			Ago(((FSM)F(start, "_fsm")).Current, "_connectStartTime", 10600);
+			var fsm = (FSM)F(start, "_fsm");
+			Ago(fsm.Current, "_connectStartTime", 10600);
+			fsm.Current.GetType().GetField("_isRequesting", BF).SetValue(fsm.Current, false);
+			var log = new MemoryAppender();
+			BasicConfigurator.Configure(LogManager.GetRepository(typeof(Log).Assembly), log);
+			fsm.Update(0.5f);
+			fsm.Update(0.5f);
+			((Hierarchy)LogManager.GetRepository(typeof(Log).Assembly)).Root.RemoveAppender(log);
+			Assert.Single(log.GetEvents(), e => e.RenderedMessage.StartsWith("Change scene"));
 			Assert.True(Until(() => Scene == "Rocket"));
 			Assert.Equal("rocket", GlobalModelFields.Internal.CurrentInternalData.Key);
 		}

@@ -17,6 +17,7 @@ namespace SolreTec.Lobby.LobbyFsm
         private bool _isRequesting;
         private bool _isRequestComplete;
         private bool _isInitAvailable;
+        private bool _isRocketLoading;
         private double _tryConnectwaitSeconds = 10.5;
         private DateTime _connectStartTime;
 
@@ -47,17 +48,23 @@ namespace SolreTec.Lobby.LobbyFsm
         {
             if (_isRequestComplete ||
                 _isRequesting ||
-                GlobalModelFields.Services.GameClientService.GameClient == null)
+                _isRocketLoading)
             {
                 return;
             }
 
             // The timeout is measured from state entry. It is checked only when no request is in
-            // flight, so a request that never answers stalls init. LoadRocket can be called again
-            // on each 0.5 s tick after the timeout.
+            // flight, so a request that never answers stalls init. Rocket is loaded only once,
+            // also when there is no game client.
             if ((DateTime.UtcNow - _connectStartTime).TotalSeconds >= _tryConnectwaitSeconds)
             {
+                _isRocketLoading = true;
                 LoadRocket();
+                return;
+            }
+
+            if (GlobalModelFields.Services.GameClientService.GameClient == null)
+            {
                 return;
             }
 
