@@ -87,9 +87,14 @@ namespace Tests
 			M.EventManager.Bind("OnActivePlayerIndexesChanged", () => n++);
 			TestHost.Frames(60);
 			Assert.Equal(0, n);
+			G.Set("PlayersDevices", new List<APlayerDevice> { StandInPlayerDevice.Get(2) });
+			TestHost.Frames(30);
+			var s = Slots(l);
+			Assert.Equal((2, true, false, "2"), (s[0].Index, s[0].gameObject.activeSelf, s[1].gameObject.activeSelf, N.Item4));
 			G.Set("PlayersDevices", new List<APlayerDevice>());
 			TestHost.Frames(30);
 			Assert.Equal(2, Slots(l).Length);
+			Assert.Equal((false, true, (2, 2, 0, "")), (Slots(l)[0].gameObject.activeSelf, _all.activeSelf, N));
 		}
 
 		[Fact]

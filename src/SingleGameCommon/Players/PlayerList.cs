@@ -64,8 +64,7 @@ namespace SolreTec.SingleGameCommon.Players
                 .Take(maxPlayerCount)
                 .ToList();
 
-            // Slots are only ever added. When devices drop, the extra slots are kept and are no
-            // longer updated.
+            // Slots are only ever added. When devices drop, the extra slots are kept hidden.
             while (_players.Count < activeDevices.Count)
             {
                 APlayerMainBase p = CreatePlayer();
@@ -118,6 +117,13 @@ namespace SolreTec.SingleGameCommon.Players
                     firstActivePlayer = i;
                 }
             }
+
+            for (int i = activeDevices.Count; i < _players.Count; i++)
+            {
+                _players[i].gameObject.SetActive(false);
+            }
+            // A player whose device is gone leaves the active list.
+            _activePlayersListChanged |= _activePlayers.RemoveAll(index => activeDevices.All(d => d.PlayerIndex != index)) > 0;
 
             if (_activePlayersListChanged)
             {
