@@ -43,10 +43,9 @@ namespace SolreTec.SingleGameCommon.Players
 
         private void OnPlayerDisconnectedChanged()
         {
-            // Despite the variable name, true means the player is disconnected. The message is
-            // shown when the field is true.
-            bool connected = Model.GetBool(CommonUtils.Field(Index, "PlayerDisconnected"), false);
-            DisconnectMessage.SetDisconnect(connected);
+            // The message is shown when the field is true.
+            bool disconnected = Model.GetBool(CommonUtils.Field(Index, "PlayerDisconnected"), false);
+            DisconnectMessage.SetDisconnect(disconnected);
         }
     }
 }
