@@ -18,7 +18,7 @@ namespace SolreTec.Lobby.LobbyFsm
         private bool _isRequestComplete;
         private bool _isInitAvailable;
         private bool _isRocketLoading;
-        private double _tryConnectwaitSeconds = 10.5;
+        private double _tryConnectWaitSeconds = 10.5;
         private DateTime _connectStartTime;
 
         public SLobbyInit() : base()
@@ -56,7 +56,7 @@ namespace SolreTec.Lobby.LobbyFsm
             // The timeout is measured from state entry. It is checked only when no request is in
             // flight, so a request that never answers stalls init. Rocket is loaded only once,
             // also when there is no game client.
-            if ((DateTime.UtcNow - _connectStartTime).TotalSeconds >= _tryConnectwaitSeconds)
+            if ((DateTime.UtcNow - _connectStartTime).TotalSeconds >= _tryConnectWaitSeconds)
             {
                 _isRocketLoading = true;
                 LoadRocket();
