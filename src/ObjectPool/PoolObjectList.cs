@@ -27,12 +27,12 @@ namespace SolreTec.ObjectPool
 				pool.Init(_prefabGetter(key), _parent);
 			}
 			
-			var prefab = pool?.Rent();
+			var instance = pool?.Rent();
 			// The Unity bool check skips reparenting when the instance or the parent is missing or
 			// destroyed.
-			if (prefab && _parent)
-				prefab.transform.SetParent(_parent);
-			return prefab;
+			if (instance && _parent)
+				instance.transform.SetParent(_parent);
+			return instance;
 		}
 
 		public TPoolable Rent(TKey key, Transform needParent)
@@ -44,10 +44,10 @@ namespace SolreTec.ObjectPool
 			}
 
 			// Instances are created under the shared parent, then moved to the requested one.
-			var prefab = pool?.Rent();
-			if (prefab && needParent)
-				prefab.transform.SetParent(needParent);
-			return prefab;
+			var instance = pool?.Rent();
+			if (instance && needParent)
+				instance.transform.SetParent(needParent);
+			return instance;
 		}
 
 		public void Return(TKey key, TPoolable item)
