@@ -13,7 +13,7 @@ namespace SolreTec.Piggy.Base
 			{
 				// The cast yields null for a plain Transform, so the lookup is retried on every
 				// access until it succeeds.
-				if (!(bool) (Object) _rectTransform)
+				if (!_rectTransform)
 					_rectTransform = transform as RectTransform;
 				return _rectTransform;
 			}
