@@ -54,9 +54,9 @@ namespace SolreTec.Piggy.Base
             _stateCurrent = state;
             this.ApplyState(state);
 
-			// Repeated updates with the same status, or a status of zero, refresh ApplyState only
-			// and never re-trigger the play or win handlers.
-			if (this._status == state.Status || (int) state.Status == 0)
+			// Repeated updates with the same status, or no status, refresh ApplyState only and
+			// never re-trigger the play or win handlers.
+			if (this._status == state.Status || state.Status == PEventGameState.None)
 				return;
 			this._status = state.Status;
 			PreApplyStatus(state.Status);
