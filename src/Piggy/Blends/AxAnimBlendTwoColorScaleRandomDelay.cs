@@ -41,11 +41,7 @@ namespace SolreTec.Piggy.Blends
 			if (this._delayMin > 0.0 && this._delayMax > 0.0)
 				Path.Wait(Random.Range(this._delayMin, this._delayMax));
 			EasingTools.GetEasingFunc(easingType).Invoke(this.Path, time, 0.0f, durationCurve,
-				f =>
-				{
-					SetValuesWithLog(blend.Evaluate(f), f);
-					return;
-				});
+				f => SetValuesWithLog(blend.Evaluate(f), f));
 			// Looping re-enters Play after the blend, so each cycle resets values and draws a
 			// fresh random delay.
 			if (loop)
