@@ -24,7 +24,7 @@ namespace SolreTec.WebInternal
 			_pingRequestFunc = pingRequestFunc;
 			// Incoming events are routed to OnReceiveResponse, which may be set after
 			// construction.
-			OnReceive = new Action<PWebModuleEvent>(UnpackResponse);
+			OnReceive = UnpackResponse;
 		}
 
 		/// <summary>
