@@ -109,9 +109,8 @@ namespace SolreTec.WebInternal
 
 		private void InitHttpClient()
 		{
-			var url = Application.absoluteURL;
 			// A configured base URL wins over the page URL.
-			url = !string.IsNullOrEmpty(_clientBaseUrl) ? _clientBaseUrl : url;
+			var url = !string.IsNullOrEmpty(_clientBaseUrl) ? _clientBaseUrl : Application.absoluteURL;
 			var config = new HttpConfig
 			{
 				Url = WebTools.CombineHttpUrl($"{org.ElvoMex.Tools.GlobalModelFields.Internal.ApiPath}/{org.ElvoMex.Tools.GlobalModelFields.Internal.BillingName}/", url),
