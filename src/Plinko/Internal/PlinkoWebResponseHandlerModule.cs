@@ -23,12 +23,12 @@ namespace SolreTec.Plinko.Internal
 			HandleEvents(clientResponse.GameEvents);
 		}
 
-		protected virtual void HandleEvents(List<MwGameEvent> gameEvent)
+		protected virtual void HandleEvents(List<MwGameEvent> gameEvents)
 		{
-			if (gameEvent == null)
+			if (gameEvents == null)
 				return;
 
-			foreach (var evt in gameEvent)
+			foreach (var evt in gameEvents)
 			{
 				// Only jackpot, global jackpot and final bonus events are added; they carry no bet
 				// or multiplier, only the amount as profit.
