@@ -1,4 +1,4 @@
-// Issue 8: orientation, Piggy and text components as the engine runs them.
+// Orientation, Piggy and text components as the engine runs them.
 using org.ElvoMex.Core;
 using SolreTec.Common.Internal.Middleware;
 using SolreTec.Orientation;

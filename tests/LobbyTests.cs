@@ -1,4 +1,4 @@
-// Issue 5: the lobby starts and works in the example.
+// The lobby starts and works in the example.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 7: player list, single-seat container and disconnect message.
+// Player list, single-seat container and disconnect message.
 using System;
 using System.Collections.Generic;
 using System.Linq;

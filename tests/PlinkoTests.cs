@@ -1,4 +1,4 @@
-// Issue 6: Plinko plays in the example.
+// Plinko plays in the example.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 4: web parameters, HTTP requests with the generator socket, and the event socket against the game server stand-in.
+// Web parameters, HTTP requests with the generator socket, and the event socket against the game server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Threading;
