@@ -8,7 +8,6 @@ namespace UniRx.Toolkit
 	public abstract class ObjectPool<T> where T : Component
 	{
 		readonly Queue<T> _pool = new();
-		public int Count => _pool.Count;
 		protected abstract T CreateInstance();
 		protected virtual void OnBeforeRent(T instance) => instance.gameObject.SetActive(true);
 		protected virtual void OnBeforeReturn(T instance) => instance.gameObject.SetActive(false);

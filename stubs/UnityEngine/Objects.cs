@@ -247,7 +247,6 @@ namespace UnityEngine
 		[field: SerializeField] public Vector3 localPosition { get; set; }
 		[field: SerializeField] public Vector3 localScale { get; set; } = Vector3.one;
 		[field: SerializeField] public Quaternion localRotation { get; set; } = Quaternion.identity;
-		public int childCount => _kids.Count;
 		public Transform GetChild(int index) => _kids[index];
 		internal static List<Transform> Siblings(Transform p) => p is null ? StandInEngine._roots : p._kids;
 
