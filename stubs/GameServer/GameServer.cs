@@ -189,6 +189,7 @@ namespace GameServer
 				await context.Request.InputStream.CopyToAsync(body);
 				var res = Answer(path[^2], path[^1], body.ToArray());
 				Console.WriteLine($"{path[^1]} {res.Code} {res.Error}");
+				context.Response.KeepAlive = false;
 				context.Response.ContentType = "application/octet-stream";
 				await context.Response.OutputStream.WriteAsync(res.ToByteArray());
 				context.Response.Close();
